@@ -1,7 +1,6 @@
-// Stand-in for the CommServe, the product's server that commands the other machines; it is not rebuilt here.
-// It takes a request's XML, logs it and answers an empty, successful reply of the request's reply type.
-// Besides, it keeps the Outlook commands in memory, answers a preview request with one short HTML page per
-// item, and refuses to create a client with no name. Send is virtual, so that a test can answer in its place.
+// Stand-in for the CommServe, the server that commands the other machines; it is not rebuilt here. It logs
+// each request and answers an empty, successful reply of its reply type; it keeps the Outlook commands in memory,
+// answers previews and refuses a client with no name.
 using System;
 using System.Collections.Concurrent;
 using System.Net;
@@ -35,8 +34,6 @@ namespace Stubs
         /// <summary>
         /// Answers a request
         /// </summary>
-        /// <param name="requestXml">The request's XML</param>
-        /// <returns>The reply's XML</returns>
         public virtual string Send(string requestXml)
         {
             logger.LogInformation("CommServe request: {Request}", requestXml);

@@ -16,9 +16,8 @@ namespace Stubs
     public class ExchangeWebServicesStandIn
     {
         /// <summary>
-        /// The mailboxes whose name or address holds the hint, ignoring case
+        /// The mailboxes whose name or address holds the hint, ignoring case; the mailbox that searches must be one
         /// </summary>
-        /// <exception cref="InvalidOperationException">The mailbox that searches is unknown</exception>
         public IEnumerable<MailAddress> ResolveName(string hint, string mailboxAddress)
         {
             List<MailAddress> mailboxes = ServiceContext.Settings.GetSection("Exchange:Mailboxes").GetChildren().Select(m => new MailAddress(m.Value, m.Key)).ToList();

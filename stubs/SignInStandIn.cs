@@ -1,8 +1,7 @@
 // Stand-in for the product's sign-in service: a request that carries an Authtoken header is signed in as the
 // user in the settings (SignIn:UserId, SignIn:UserName); one without it stays anonymous.
 using System.Security.Claims;
-using System.Threading.Tasks;
-using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.Configuration;
 
 namespace Stubs
@@ -10,31 +9,23 @@ namespace Stubs
     /// <summary>
     /// Stand-in for sign-in
     /// </summary>
-    public class SignInStandIn
+    public static class SignInStandIn
     {
-        private readonly RequestDelegate next;
-        private readonly IConfiguration settings;
-
         /// <summary>
-        /// Constructor
+        /// Signs in each request that carries an Authtoken header
         /// </summary>
-        public SignInStandIn(RequestDelegate next, IConfiguration settings)
+        public static void UseSignInStandIn(this WebApplication app)
         {
-            this.next = next;
-            this.settings = settings;
-        }
-
-        /// <summary>
-        /// Signs the request in where it carries an Authtoken header
-        /// </summary>
-        public Task Invoke(HttpContext context)
-        {
-            if (context.Request.Headers.ContainsKey("Authtoken"))
+            IConfiguration settings = app.Configuration;
+            app.Use((context, next) =>
             {
-                Claim[] claims = { new Claim(ClaimTypes.NameIdentifier, settings["SignIn:UserId"]), new Claim(ClaimTypes.Name, settings["SignIn:UserName"]) };
-                context.User = new ClaimsPrincipal(new ClaimsIdentity(claims, "Authtoken"));
-            }
-            return next(context);
+                if (context.Request.Headers.ContainsKey("Authtoken"))
+                {
+                    Claim[] claims = { new Claim(ClaimTypes.NameIdentifier, settings["SignIn:UserId"]), new Claim(ClaimTypes.Name, settings["SignIn:UserName"]) };
+                    context.User = new ClaimsPrincipal(new ClaimsIdentity(claims, "Authtoken"));
+                }
+                return next(context);
+            });
         }
     }
 }

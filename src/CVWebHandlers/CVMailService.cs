@@ -14,9 +14,6 @@ namespace CVMailService
         /// <summary>
         /// Finds the mailboxes whose name or address holds nameToResolve
         /// </summary>
-        /// <param name="nameToResolve">Part of a name or address</param>
-        /// <param name="mailboxAddress">The mailbox that searches</param>
-        /// <param name="returnFullContactData">Whether to give each mailbox's name with its address</param>
         public EmailAppRecipientsList ResolveName(string nameToResolve, string mailboxAddress, bool returnFullContactData)
         {
             EmailAppRecipientsList list = new EmailAppRecipientsList();

@@ -11,6 +11,6 @@ builder.Services.AddSingleton<CommServeStandIn>();
 builder.Services.AddSingleton<CommServ>();
 builder.Services.AddScoped<IExchangeDbContext, ExchangeDbContext>();
 WebApplication app = builder.Build();
-app.UseMiddleware<SignInStandIn>();
+app.UseSignInStandIn();
 app.MapControllers();
 app.Run();

@@ -90,7 +90,6 @@ namespace com.pelvevel.biz.commands
         /// <summary>
         /// Keeps an absolute http(s) URL for the process as the web service URL of the commands
         /// </summary>
-        /// <exception cref="ArgumentException">It is not one</exception>
         public void RegisterProxy(string proxyURL)
         {
             Uri uri = new Uri(proxyURL, UriKind.Absolute);

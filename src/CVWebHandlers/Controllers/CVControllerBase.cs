@@ -18,7 +18,6 @@ namespace GALLANIX.WebServer.Controllers
         /// <summary>
         /// Constructor
         /// </summary>
-        /// <param name="provider">Service Provider</param>
         public CVControllerBase(IServiceProvider provider)
         {
             WebSessionInfo = new WebSessionInfo(provider.GetRequiredService<IHttpContextAccessor>().HttpContext);
@@ -42,18 +41,16 @@ namespace GALLANIX.WebServer.Controllers
         public CommServ CommServRef { get; }
 
         /// <summary>
-        /// Sends a request to the CommServe and returns its reply, which is a responseType
+        /// Sends a request to the CommServe and returns its reply, which is a responseType (else a HandlerException)
         /// </summary>
-        /// <exception cref="HandlerException">The reply is of another type</exception>
         public object ProcessMessage(ProcessingInfoBase request, Type responseType, int userId, int localeId, string methodName)
         {
             return CommServRef.ProcessMessage(request, responseType, userId, localeId, methodName);
         }
 
         /// <summary>
-        /// A required parameter, from the route or the query
+        /// A required parameter, from the route or the query; missing or not a T: ParameterException
         /// </summary>
-        /// <exception cref="ParameterException">It is missing or not a T</exception>
         public T GetConvertParameter<T>(string name, string methodName)
         {
             string value = ReadParameter(name);
@@ -63,18 +60,16 @@ namespace GALLANIX.WebServer.Controllers
         }
 
         /// <summary>
-        /// A parameter from the route or the query, defaultValue when missing
+        /// A parameter from the route or the query, defaultValue when missing; not a T: ParameterException
         /// </summary>
-        /// <exception cref="ParameterException">It is not a T</exception>
         public T GetConvertParameter<T>(string name, T defaultValue, string methodName)
         {
             return GetConvertParameter(name, ReadParameter(name), defaultValue, methodName);
         }
 
         /// <summary>
-        /// A parameter's value converted to T (enums by name or number), defaultValue when empty
+        /// A parameter's value converted to T (enums by name or number), defaultValue when empty; not a T: ParameterException
         /// </summary>
-        /// <exception cref="ParameterException">It is not a T</exception>
         public T GetConvertParameter<T>(string name, string value, T defaultValue, string methodName)
         {
             if (string.IsNullOrEmpty(value))

@@ -29,7 +29,6 @@ namespace GALLANIX.WebServer.Handlers
         /// <summary>
         /// Sends an email from the web server's mailbox
         /// </summary>
-        /// <param name="preview">The email</param>
         public void PopulateParamsAndSendEmail(EmailAppPreview preview)
         {
             MailMessage mail = new MailMessage { From = new MailAddress(ExEmailUtils.FetchAuthenticatedUserEmailAddress()), Subject = preview.subject, Body = preview.body };
@@ -39,10 +38,8 @@ namespace GALLANIX.WebServer.Handlers
         }
 
         /// <summary>
-        /// Gets the preview of the email and its attachments from the CommServe and saves them
+        /// Gets the preview of the email and its attachments from the CommServe and saves them under a new folder, whose name (si) it returns
         /// </summary>
-        /// <param name="filter">The email and its attachments</param>
-        /// <returns>The name (si) of the folder that holds the previews</returns>
         public string GetPreview(CVSearchFilter filter)
         {
             List<string> items = new List<string> { filter.emailId };
@@ -57,11 +54,8 @@ namespace GALLANIX.WebServer.Handlers
         }
 
         /// <summary>
-        /// A saved preview
+        /// A saved preview, by the si that GetPreview returned and the item; none: ParameterException
         /// </summary>
-        /// <param name="si">The folder that GetPreview named</param>
-        /// <param name="preview">The item</param>
-        /// <exception cref="ParameterException">No such preview was saved</exception>
         public string fetchPreview(string si, string preview)
         {
             string file = Path.Combine(ServiceContext.Path("PreviewFolder"), si, PreviewFileName(preview));

@@ -2,9 +2,7 @@ using System.Collections.Generic;
 
 namespace AppDataContract
 {
-    /// <summary>
-    /// Generic reply
-    /// </summary>
+    /// <summary>Generic reply</summary>
     public class GenericResp
     {
         /// <summary>0 on success</summary>
@@ -13,9 +11,7 @@ namespace AppDataContract
         public string errorMessage { get; set; }
     }
 
-    /// <summary>
-    /// An email to send
-    /// </summary>
+    /// <summary>An email to send</summary>
     public class EmailAppPreview
     {
         /// <summary>Recipients' addresses</summary>
@@ -26,18 +22,14 @@ namespace AppDataContract
         public string body { get; set; }
     }
 
-    /// <summary>
-    /// Mailboxes found
-    /// </summary>
+    /// <summary>Mailboxes found</summary>
     public class EmailAppRecipientsList
     {
         /// <summary>The mailboxes</summary>
         public List<EmailAppRecipient> recipients { get; set; } = new List<EmailAppRecipient>();
     }
 
-    /// <summary>
-    /// A mailbox
-    /// </summary>
+    /// <summary>A mailbox</summary>
     public class EmailAppRecipient
     {
         /// <summary>Display name</summary>

@@ -3,9 +3,7 @@ using XmlManagedMsg;
 
 namespace AppMsg
 {
-    /// <summary>
-    /// What is asked of an Exchange client
-    /// </summary>
+    /// <summary>What is asked of an Exchange client</summary>
     public enum ExchangeClientOperation
     {
         /// <summary>Read its properties</summary>
@@ -14,43 +12,33 @@ namespace AppMsg
         UPDATE
     }
 
-    /// <summary>
-    /// Asks for the Exchange clients
-    /// </summary>
+    /// <summary>Asks for the Exchange clients</summary>
     public class GetAdminConsoleExchangeClientsReq : ProcessingInfoBase
     {
         /// <summary>The subclient that protects them (0: all)</summary>
         public SubClientEntity subclient { get; set; }
     }
 
-    /// <summary>
-    /// The Exchange clients
-    /// </summary>
+    /// <summary>The Exchange clients</summary>
     public class GetAdminConsoleExchangeClientsResp
     {
     }
 
-    /// <summary>
-    /// Creates a pseudo client (a client group for an Exchange DAG)
-    /// </summary>
+    /// <summary>Creates a pseudo client (a client group for an Exchange DAG)</summary>
     public class CreatePseudoClientRequest : ProcessingInfoBase
     {
         /// <summary>The client to create</summary>
         public ClientEntity clientEntity { get; set; }
     }
 
-    /// <summary>
-    /// Reply to CreatePseudoClientRequest
-    /// </summary>
+    /// <summary>Reply to CreatePseudoClientRequest</summary>
     public class CreatePseudoClientResponse
     {
         /// <summary>The outcome</summary>
         public GenericResponse response { get; set; }
     }
 
-    /// <summary>
-    /// The outcome of a request
-    /// </summary>
+    /// <summary>The outcome of a request</summary>
     public class GenericResponse
     {
         /// <summary>0 on success</summary>
@@ -59,9 +47,7 @@ namespace AppMsg
         public string errorString { get; set; }
     }
 
-    /// <summary>
-    /// Asks for the mailboxes of a subclient, with or without a plan
-    /// </summary>
+    /// <summary>Asks for the mailboxes of a subclient, with or without a plan</summary>
     public class GetEmailPolicyAssociationReq : ProcessingInfoBase
     {
         /// <summary>The association asked for</summary>
@@ -70,9 +56,7 @@ namespace AppMsg
         public bool isemailAssociationSet => emailAssociation != null;
     }
 
-    /// <summary>
-    /// An email association
-    /// </summary>
+    /// <summary>An email association</summary>
     public class EmailAssociation
     {
         /// <summary>The subclient</summary>
@@ -81,16 +65,12 @@ namespace AppMsg
         public bool issubclientEntitySet => subclientEntity != null;
     }
 
-    /// <summary>
-    /// Reply to GetEmailPolicyAssociationReq
-    /// </summary>
+    /// <summary>Reply to GetEmailPolicyAssociationReq</summary>
     public class GetEmailAssociationsResp
     {
     }
 
-    /// <summary>
-    /// Asks for the clients that an Exchange database can be restored to
-    /// </summary>
+    /// <summary>Asks for the clients that an Exchange database can be restored to</summary>
     public class AppGetExchDbRestoreClientsReq : ProcessingInfoBase
     {
         /// <summary>Exchange server version</summary>
@@ -99,9 +79,7 @@ namespace AppMsg
         public IdaMsg.ExchDbRestoreOption restoreOption { get; set; }
     }
 
-    /// <summary>
-    /// Reply to AppGetExchDbRestoreClientsReq
-    /// </summary>
+    /// <summary>Reply to AppGetExchDbRestoreClientsReq</summary>
     public class AppGetExchDbRestoreClientsResp
     {
     }

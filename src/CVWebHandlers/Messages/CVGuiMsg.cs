@@ -2,9 +2,7 @@ using XmlManagedMsg;
 
 namespace CVGuiMsg
 {
-    /// <summary>
-    /// The CommServe's generic reply
-    /// </summary>
+    /// <summary>The CommServe's generic reply</summary>
     public class GenericResp
     {
         /// <summary>0 on success</summary>
@@ -13,9 +11,7 @@ namespace CVGuiMsg
         public string errorMessage { get; set; }
     }
 
-    /// <summary>
-    /// Asks for the properties of an Exchange client
-    /// </summary>
+    /// <summary>Asks for the properties of an Exchange client</summary>
     public class GetExchClientPropsReq : ProcessingInfoBase
     {
         /// <summary>The subclient</summary>
@@ -24,9 +20,7 @@ namespace CVGuiMsg
         public AppMsg.ExchangeClientOperation opType { get; set; }
     }
 
-    /// <summary>
-    /// Exchange client properties
-    /// </summary>
+    /// <summary>Exchange client properties</summary>
     public class GetExchClientPropsResp
     {
     }

@@ -1,8 +1,6 @@
 namespace CommonMsg
 {
-    /// <summary>
-    /// Whether a request adds or updates
-    /// </summary>
+    /// <summary>Whether a request adds or updates</summary>
     public enum OperationType
     {
         /// <summary>Add</summary>

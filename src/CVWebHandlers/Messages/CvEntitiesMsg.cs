@@ -1,8 +1,6 @@
 namespace CvEntitiesMsg
 {
-    /// <summary>
-    /// A client
-    /// </summary>
+    /// <summary>A client</summary>
     public class ClientEntity
     {
         /// <summary>Client id</summary>
@@ -11,18 +9,14 @@ namespace CvEntitiesMsg
         public string clientName { get; set; }
     }
 
-    /// <summary>
-    /// A subclient
-    /// </summary>
+    /// <summary>A subclient</summary>
     public class SubClientEntity
     {
         /// <summary>Subclient id</summary>
         public int subclientId { get; set; }
     }
 
-    /// <summary>
-    /// A user
-    /// </summary>
+    /// <summary>A user</summary>
     public class UserEntity
     {
         /// <summary>User id</summary>
@@ -31,9 +25,7 @@ namespace CvEntitiesMsg
         public string userName { get; set; }
     }
 
-    /// <summary>
-    /// Who sends a request, and in which locale
-    /// </summary>
+    /// <summary>Who sends a request, and in which locale</summary>
     public class ProcessingInstructionInfo
     {
         /// <summary>The user who sends the request</summary>

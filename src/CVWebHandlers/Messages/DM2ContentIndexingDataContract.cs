@@ -2,9 +2,7 @@ using System.Collections.Generic;
 
 namespace DM2ContentIndexingDataContract
 {
-    /// <summary>
-    /// Names an email and its attachments
-    /// </summary>
+    /// <summary>Names an email and its attachments</summary>
     public class CVSearchFilter
     {
         /// <summary>The email</summary>

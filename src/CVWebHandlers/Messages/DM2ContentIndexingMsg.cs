@@ -3,18 +3,14 @@ using XmlManagedMsg;
 
 namespace DM2ContentIndexingMsg
 {
-    /// <summary>
-    /// Generic reply; errList is null on success
-    /// </summary>
+    /// <summary>Generic reply; errList is null on success</summary>
     public class GenericResp
     {
         /// <summary>The errors</summary>
         public List<Error> errList { get; set; }
     }
 
-    /// <summary>
-    /// An error
-    /// </summary>
+    /// <summary>An error</summary>
     public class Error
     {
         /// <summary>Error code</summary>
@@ -23,9 +19,7 @@ namespace DM2ContentIndexingMsg
         public string errLogMessage { get; set; }
     }
 
-    /// <summary>
-    /// An Outlook command
-    /// </summary>
+    /// <summary>An Outlook command</summary>
     public class DM2CmdBasicInfo
     {
         /// <summary>Command id (0 for a new one)</summary>
@@ -38,9 +32,7 @@ namespace DM2ContentIndexingMsg
         public string webServiceURL { get; set; }
     }
 
-    /// <summary>
-    /// Adds or updates a command
-    /// </summary>
+    /// <summary>Adds or updates a command</summary>
     public class DM2CmdInsertReq : ProcessingInfoBase
     {
         /// <summary>The command</summary>
@@ -49,27 +41,21 @@ namespace DM2ContentIndexingMsg
         public CommonMsg.OperationType opType { get; set; }
     }
 
-    /// <summary>
-    /// Deletes commands
-    /// </summary>
+    /// <summary>Deletes commands</summary>
     public class DM2CmdDeleteReq : ProcessingInfoBase
     {
         /// <summary>Their ids</summary>
         public List<int> cmdids { get; set; }
     }
 
-    /// <summary>
-    /// Asks for a command
-    /// </summary>
+    /// <summary>Asks for a command</summary>
     public class DM2CmdGetReq : ProcessingInfoBase
     {
         /// <summary>Its id</summary>
         public int cmdid { get; set; }
     }
 
-    /// <summary>
-    /// Runs a command
-    /// </summary>
+    /// <summary>Runs a command</summary>
     public class DM2CmdRunReq : ProcessingInfoBase
     {
         /// <summary>Its id</summary>
@@ -78,9 +64,7 @@ namespace DM2ContentIndexingMsg
         public string webServiceURL { get; set; }
     }
 
-    /// <summary>
-    /// A command
-    /// </summary>
+    /// <summary>A command</summary>
     public class DM2CmdInfo
     {
         /// <summary>The command</summary>
@@ -89,9 +73,7 @@ namespace DM2ContentIndexingMsg
         public Error error { get; set; }
     }
 
-    /// <summary>
-    /// A command to edit
-    /// </summary>
+    /// <summary>A command to edit</summary>
     public class DM2CmdEditResponse
     {
         /// <summary>The command</summary>
@@ -100,18 +82,14 @@ namespace DM2ContentIndexingMsg
         public Error error { get; set; }
     }
 
-    /// <summary>
-    /// Asks for the content indexing preview of items
-    /// </summary>
+    /// <summary>Asks for the content indexing preview of items</summary>
     public class DM2GetPreviewReq : ProcessingInfoBase
     {
         /// <summary>The items</summary>
         public List<string> items { get; set; }
     }
 
-    /// <summary>
-    /// The previews, in the order of the items
-    /// </summary>
+    /// <summary>The previews, in the order of the items</summary>
     public class DM2GetPreviewResp
     {
         /// <summary>One HTML page per item</summary>

@@ -4,9 +4,7 @@ using XmlManagedMsg;
 
 namespace IdaMsg
 {
-    /// <summary>
-    /// Moves a client's job results directory
-    /// </summary>
+    /// <summary>Moves a client's job results directory</summary>
     public class ExchJobResultDirectoryUpdateReq : ProcessingInfoBase
     {
         /// <summary>The client</summary>
@@ -15,55 +13,41 @@ namespace IdaMsg
         public string jobResultDirectory { get; set; }
     }
 
-    /// <summary>
-    /// Discovers the setups of an Exchange DAG
-    /// </summary>
+    /// <summary>Discovers the setups of an Exchange DAG</summary>
     public class DAGDiscoverReq : ProcessingInfoBase
     {
         /// <summary>The DAG client</summary>
         public ClientEntity clientEntity { get; set; }
     }
 
-    /// <summary>
-    /// Reply to DAGDiscoverReq
-    /// </summary>
+    /// <summary>Reply to DAGDiscoverReq</summary>
     public class DAGDiscoverResp
     {
     }
 
-    /// <summary>
-    /// Asks for the DAG proxies
-    /// </summary>
+    /// <summary>Asks for the DAG proxies</summary>
     public class DAGProxyReq : ProcessingInfoBase
     {
     }
 
-    /// <summary>
-    /// Reply to DAGProxyReq
-    /// </summary>
+    /// <summary>Reply to DAGProxyReq</summary>
     public class DAGProxyResp
     {
     }
 
-    /// <summary>
-    /// Asks for a DAG pseudo client's properties
-    /// </summary>
+    /// <summary>Asks for a DAG pseudo client's properties</summary>
     public class DAGPseudoClientPropsReq : ProcessingInfoBase
     {
         /// <summary>The pseudo client</summary>
         public ClientEntity clientEntity { get; set; }
     }
 
-    /// <summary>
-    /// Reply to DAGPseudoClientPropsReq
-    /// </summary>
+    /// <summary>Reply to DAGPseudoClientPropsReq</summary>
     public class DAGPseudoClientPropsResp
     {
     }
 
-    /// <summary>
-    /// Sets a DAG pseudo client's properties
-    /// </summary>
+    /// <summary>Sets a DAG pseudo client's properties</summary>
     public class UpdateDAGPsuedoClientProps : ProcessingInfoBase
     {
         /// <summary>The pseudo client</summary>
@@ -72,9 +56,7 @@ namespace IdaMsg
         public List<ClientEntity> memberServers { get; set; }
     }
 
-    /// <summary>
-    /// A DAG's database to server associations; also sent to ask for them
-    /// </summary>
+    /// <summary>A DAG's database to server associations; also sent to ask for them</summary>
     public class DAGDBResp : ProcessingInfoBase
     {
         /// <summary>The DAG client</summary>
@@ -83,9 +65,7 @@ namespace IdaMsg
         public bool bGetUnassociatedDBs { get; set; }
     }
 
-    /// <summary>
-    /// The source whose recovery points are asked for
-    /// </summary>
+    /// <summary>The source whose recovery points are asked for</summary>
     public class RecoveryPointsObject
     {
         /// <summary>Source client id</summary>
@@ -100,27 +80,21 @@ namespace IdaMsg
         public int appType { get; set; }
     }
 
-    /// <summary>
-    /// Asks for live browse recovery points
-    /// </summary>
+    /// <summary>Asks for live browse recovery points</summary>
     public class GetLiveBrowseRecoveryPointsReq : ProcessingInfoBase
     {
         /// <summary>The source</summary>
         public RecoveryPointsObject rpObject { get; set; }
     }
 
-    /// <summary>
-    /// Reply to GetLiveBrowseRecoveryPointsReq
-    /// </summary>
+    /// <summary>Reply to GetLiveBrowseRecoveryPointsReq</summary>
     public class GetLiveBrowseRecoveryPointsResp
     {
         /// <summary>The outcome</summary>
         public CVGuiMsg.GenericResp response { get; set; }
     }
 
-    /// <summary>
-    /// Where an Exchange database is restored
-    /// </summary>
+    /// <summary>Where an Exchange database is restored</summary>
     public enum ExchDbRestoreOption
     {
         /// <summary>To where it was</summary>

@@ -6,18 +6,14 @@ using System.Xml.Serialization;
 
 namespace XmlManagedMsg
 {
-    /// <summary>
-    /// Base of the request messages
-    /// </summary>
+    /// <summary>Base of the request messages</summary>
     public class ProcessingInfoBase
     {
         /// <summary>Who sends the request</summary>
         public CvEntitiesMsg.ProcessingInstructionInfo processinginstructioninfo { get; set; }
     }
 
-    /// <summary>
-    /// Writes a message as XML whose root element names it (CVGuiMsg.GenericResp: CVGui_GenericResp)
-    /// </summary>
+    /// <summary>Writes a message as XML whose root element names it (CVGuiMsg.GenericResp: CVGui_GenericResp)</summary>
     public static class XMLEncoder
     {
         private static readonly ConcurrentDictionary<Type, XmlSerializer> serializers = new ConcurrentDictionary<Type, XmlSerializer>();
@@ -27,11 +23,7 @@ namespace XmlManagedMsg
             return serializers.GetOrAdd(type, t => new XmlSerializer(t, new XmlRootAttribute(t.Namespace.Replace("Msg", "") + "_" + t.Name)));
         }
 
-        /// <summary>
-        /// Encodes a message
-        /// </summary>
-        /// <param name="message">The message</param>
-        /// <returns>Its XML</returns>
+        /// <summary>Encodes a message</summary>
         public static string encode(object message)
         {
             StringWriter writer = new StringWriter();
@@ -40,16 +32,10 @@ namespace XmlManagedMsg
         }
     }
 
-    /// <summary>
-    /// Reads a message from XML written by XMLEncoder
-    /// </summary>
+    /// <summary>Reads a message from XML written by XMLEncoder</summary>
     public static class XMLDecoder
     {
-        /// <summary>
-        /// Decodes a message, its type found from the root element
-        /// </summary>
-        /// <param name="xml">The XML</param>
-        /// <returns>The message</returns>
+        /// <summary>Decodes a message, its type found from the root element</summary>
         public static object ReadXml(string xml)
         {
             using XmlReader reader = XmlReader.Create(new StringReader(xml));

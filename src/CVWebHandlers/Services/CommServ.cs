@@ -19,7 +19,6 @@ namespace GALLANIX.WebServer.Services
         /// <summary>
         /// Constructor
         /// </summary>
-        /// <param name="commServe">The CommServe (its stand-in)</param>
         public CommServ(CommServeStandIn commServe)
         {
             this.commServe = commServe;
@@ -28,7 +27,6 @@ namespace GALLANIX.WebServer.Services
         /// <summary>
         /// Sends a request to the CommServe, on behalf of the user where it names none
         /// </summary>
-        /// <returns>The reply's XML and the reply</returns>
         public Tuple<string, object> HandleMessageAppManager(ProcessingInfoBase request, string xmlFeatures, bool isAsync, int userId, int localeId, string methodName)
         {
             if (request.processinginstructioninfo == null)
@@ -44,9 +42,8 @@ namespace GALLANIX.WebServer.Services
         }
 
         /// <summary>
-        /// Sends a request to the CommServe and returns its reply, which is a responseType
+        /// Sends a request to the CommServe and returns its reply, which is a responseType (else a HandlerException)
         /// </summary>
-        /// <exception cref="HandlerException">The reply is of another type</exception>
         public object ProcessMessage(ProcessingInfoBase request, Type responseType, int userId, int localeId, string methodName)
         {
             object reply = HandleMessageAppManager(request, string.Empty, false, userId, localeId, methodName).Item2;
@@ -80,6 +77,39 @@ namespace GALLANIX.WebServer.Services
         public static string Path(string key)
         {
             return System.IO.Path.Combine(Services.GetRequiredService<IHostEnvironment>().ContentRootPath, Settings[key]);
+        }
+    }
+
+    /// <summary>
+    /// Exchange data kept by the CommServe
+    /// </summary>
+    public interface IExchangeDbContext
+    {
+        /// <summary>
+        /// Gets the Exchange clients
+        /// </summary>
+        AppMsg.GetAdminConsoleExchangeClientsResp GetExchangeClients(AppMsg.GetAdminConsoleExchangeClientsReq request);
+    }
+
+    /// <summary>
+    /// Exchange data, asked of the CommServe
+    /// </summary>
+    public class ExchangeDbContext : IExchangeDbContext
+    {
+        private readonly CommServ commServ;
+
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        public ExchangeDbContext(CommServ commServ)
+        {
+            this.commServ = commServ;
+        }
+
+        /// <inheritdoc/>
+        public AppMsg.GetAdminConsoleExchangeClientsResp GetExchangeClients(AppMsg.GetAdminConsoleExchangeClientsReq request)
+        {
+            return (AppMsg.GetAdminConsoleExchangeClientsResp)commServ.ProcessMessage(request, typeof(AppMsg.GetAdminConsoleExchangeClientsResp), 0, 0, nameof(GetExchangeClients));
         }
     }
 }

@@ -22,7 +22,6 @@ namespace GALLANIX.WebServer.Services
         /// <summary>
         /// Constructor
         /// </summary>
-        /// <param name="logger">The framework's logger</param>
         public Logger(ILogger logger)
         {
             this.logger = logger;

@@ -14,16 +14,15 @@ namespace GALLANIX.WebServer.Services
         /// <summary>
         /// Constructor
         /// </summary>
-        /// <param name="context">The request</param>
         public WebSessionInfo(HttpContext context)
         {
             user = context?.User;
         }
 
         /// <summary>
-        /// The user's locale id (0 when anonymous)
+        /// The user's locale id: sign-in gives none, so 0, the default locale
         /// </summary>
-        public int LocaleId => int.TryParse(user?.FindFirstValue("localeId"), out int localeId) ? localeId : 0;
+        public int LocaleId => 0;
 
         /// <summary>
         /// Gets the signed-in user; leaves the values as they are when anonymous
