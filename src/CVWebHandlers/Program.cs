@@ -1,6 +1,7 @@
 using GALLANIX.WebServer.Handlers.Common;
 using GALLANIX.WebServer.Services;
 using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.DependencyInjection;
 using Stubs;
 
@@ -11,6 +12,7 @@ builder.Services.AddSingleton<CommServeStandIn>();
 builder.Services.AddSingleton<CommServ>();
 builder.Services.AddScoped<IExchangeDbContext, ExchangeDbContext>();
 WebApplication app = builder.Build();
+ServiceContext.Accessor = app.Services.GetRequiredService<IHttpContextAccessor>();
 app.UseSignInStandIn();
 app.MapControllers();
 app.Run();

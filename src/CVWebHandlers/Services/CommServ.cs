@@ -59,7 +59,12 @@ namespace GALLANIX.WebServer.Services
     /// </summary>
     public static class ServiceContext
     {
-        private static IServiceProvider Services => new HttpContextAccessor().HttpContext.RequestServices;
+        /// <summary>
+        /// The request being served, handed in by the start
+        /// </summary>
+        public static IHttpContextAccessor Accessor { get; set; }
+
+        private static IServiceProvider Services => Accessor.HttpContext.RequestServices;
 
         /// <summary>
         /// The settings
