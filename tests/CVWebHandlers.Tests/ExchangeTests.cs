@@ -28,7 +28,7 @@ namespace CVWebHandlers.Tests
         [InlineData("Exchange/DAG/Client", "{'clientEntity':{'clientName':'dag1'}}", "<userId>1<|<clientName>dag1<")]
         [InlineData("Exchange/DAG/PseudoClientProps", "{'memberServers':[{'clientId':3}]}", "<userId>1<|<clientId>3<")]
         [InlineData("Exchange/DAG/12/DBServerAssociations?fetchNonAssociatedToAnySC=true", null, "<userId>1<|<clientId>12<|<bGetUnassociatedDBs>true<")]
-        [InlineData("Exchange/DAG/8/RecoveryPoints?instanceId=1&backupSetId=2&subclientId=3&appId=53", null, "<userId>1<|<srcClientId>8<|<srcBkpSetId>2<|<appType>53<")]
+        [InlineData("Exchange/DAG/8/RecoveryPoints?instanceId=1&backupSetId=2&subclientId=3&appId=53", null, "<userId>1<|<srcClientId>8<|<srcInstanceId>1<|<srcBkpSetId>2<|<srcSubclientId>3<|<appType>53<")]
         [InlineData("Exchange/DAG/RestoreClients?exchVersion=2019&restoreOption=out_of_place", null, "<userId>1<|<exchVersion>2019<|<restoreOption>OUT_OF_PLACE<")]
         [InlineData("Exchange/Clients?subClientId=7", null, "<userId>1<|<subclientId>7<")]
         [InlineData("Exchange/Client/42?opType=UPDATE", null, "<subclientId>42<|<opType>UPDATE<")]
