@@ -100,7 +100,9 @@ namespace CVWebHandlers.Tests
             foreach (string part in new[] { "From: webserver@example.com", "To: alice.smith@example.com, bob.jones@example.com", "Subject: Report", "All done" })
                 Assert.Contains(part, eml);
 
-            Assert.Contains("recipient", (await server.Json<GenericResp>("ewsSendEmail", "{'subject':'Report'}")).errorMessage);
+            var refused = await server.Json<GenericResp>("ewsSendEmail", "{'subject':'Report'}");
+            Assert.Equal(-1, refused.errorCode);
+            Assert.Contains("recipient", refused.errorMessage);
             Assert.Single(Directory.GetFiles(Path.Combine(server.Folder, "SentItems")));
         }
 

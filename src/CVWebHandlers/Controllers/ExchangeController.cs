@@ -87,6 +87,7 @@ namespace GALLANIX.WebServer.Controllers
             }
             catch(Exception ex)
             {
+                resp.errorCode = -1;
                 resp.errorMessage = ex.Message;
             }
             return this.Ok(resp);
