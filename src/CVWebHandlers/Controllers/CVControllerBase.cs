@@ -98,7 +98,7 @@ namespace GALLANIX.WebServer.Controllers
 
         private string ReadParameter(string name)
         {
-            return RouteData.Values[name]?.ToString() ?? (string)Request.Query[name];
+            return RouteData.Values[name]?.ToString() ?? Request.Query[name];
         }
     }
 }

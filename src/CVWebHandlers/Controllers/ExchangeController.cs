@@ -38,7 +38,7 @@ namespace GALLANIX.WebServer.Controllers
             string username = null;
             WebSessionInfo.GetLoggedInUserInfo(ref authKey, ref userId, ref username);
             LoggedInUserId = userId;
-            CurrentLocaleId = (int)this.WebSessionInfo.LocaleId;
+            CurrentLocaleId = this.WebSessionInfo.LocaleId;
             exchangeHandler = new GALLANIX.WebServer.Handlers.CVWebHandlerExchange();
         }
 
@@ -190,7 +190,7 @@ namespace GALLANIX.WebServer.Controllers
             WebSessionInfo.GetLoggedInUserInfo(ref authKey, ref userId, ref username);
             LoggedInUserId = userId;
             LoggedInUsername = username;
-            CurrentLocaleId = (int)this.WebSessionInfo.LocaleId;
+            CurrentLocaleId = this.WebSessionInfo.LocaleId;
         }
 
         /// <summary>
@@ -263,7 +263,7 @@ namespace GALLANIX.WebServer.Controllers
                     errStr = resp.response.errorString;
                 }
                 Logger.Write(Severity.Error, errStr, MethodBase.GetCurrentMethod().Name);
-                throw new HandlerException(HandlerError.MBS, (int)resp.response.errorCode, errStr, null, MethodBase.GetCurrentMethod().Name);
+                throw new HandlerException(HandlerError.MBS, resp.response.errorCode, errStr, null, MethodBase.GetCurrentMethod().Name);
             }
 
             return Ok(resp);

@@ -34,7 +34,7 @@ namespace GALLANIX.WebServer.Controllers
             string username = null;
             WebSessionInfo.GetLoggedInUserInfo(ref authKey, ref userId, ref username);
             this.LoggedInUserId = userId;
-            this.CurrentLocaleId = (int)this.WebSessionInfo.LocaleId;
+            this.CurrentLocaleId = this.WebSessionInfo.LocaleId;
         }
 
         /// <summary>
