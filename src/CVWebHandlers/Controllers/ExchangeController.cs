@@ -14,7 +14,6 @@ using Microsoft.Extensions.DependencyInjection;
 using AppMsg;
 using CVMailService;
 using CVWebService.ExchangeEmail;
-using ExchangeDbContext = GALLANIX.WebServer.Services.IExchangeDbContext;
 
 namespace GALLANIX.WebServer.Controllers
 {
@@ -174,7 +173,7 @@ namespace GALLANIX.WebServer.Controllers
         /// <summary>
         /// The ExchangeDbContext service
         /// </summary>
-        protected ExchangeDbContext ExchangeDbContext { get; }
+        protected IExchangeDbContext ExchangeDbContext { get; }
 
         /// <summary>
         /// Constructor
@@ -182,7 +181,7 @@ namespace GALLANIX.WebServer.Controllers
         /// <param name="provider">Provider instance</param>
         public ExchangeDatabaseController(IServiceProvider provider) : base(provider)
         {
-            ExchangeDbContext = provider.GetService<ExchangeDbContext>();
+            ExchangeDbContext = provider.GetService<IExchangeDbContext>();
             //identify the user & locale id at class level
             int userId = 0;
             string username = null;
