@@ -99,9 +99,9 @@ namespace GALLANIX.WebServer.Controllers
         [HttpGet("ewsFindUser")]
         public IActionResult EwsFindUser()
         {
-            string emailAddresss = HttpUtility.UrlDecode(GetConvertParameter<string>("userHint", MethodBase.GetCurrentMethod().Name));
+            string emailAddress = HttpUtility.UrlDecode(GetConvertParameter<string>("userHint", MethodBase.GetCurrentMethod().Name));
             MailService objMServ = new MailService();
-            EmailAppRecipientsList obj = objMServ.ResolveName(emailAddresss, ExEmailUtils.FetchAuthenticatedUserEmailAddress(), true);
+            EmailAppRecipientsList obj = objMServ.ResolveName(emailAddress, ExEmailUtils.FetchAuthenticatedUserEmailAddress(), true);
 
 
             return this.Ok(obj);
